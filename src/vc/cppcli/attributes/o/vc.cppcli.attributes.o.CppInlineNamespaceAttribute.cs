@@ -17,7 +17,6 @@ namespace vc.cppcli.attributes.o {
     [ComVisible(false)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        [ComVisible(false)]
         public CppInlineNamespaceAttribute(string A_0)
         {
         }
