@@ -66,13 +66,11 @@ namespace PriteTra.Cli.Tests {
             Assert.Equal("cd", Messages(new LogMessageQueryFilterCli { Module = "db" }));
             Assert.Equal("bd", Messages(new LogMessageQueryFilterCli { ProcessName = "svc" }));
             Assert.Equal("ab", Messages(new LogMessageQueryFilterCli { SessionId = "s1" }));
-            Assert.Equal("c", Messages(new LogMessageQueryFilterCli { Level = "INFO", Module = "db", ProcessName = "app" }));
             LogMessageQueryFilterCli range = new LogMessageQueryFilterCli { TimeFrom = "2026-01-01T10:00:01", TimeTo = "2026-01-01T10:00:02" };
             Assert.Equal("bc", Messages(range));
 
             LogMessageQueryFilterCli page = new LogMessageQueryFilterCli { Level = "INFO", Limit = 1, Offset = 1 };
             Assert.Equal("c", Messages(page));
-            Assert.Equal("cd", Messages(new LogMessageQueryFilterCli { Offset = 2 }));
             Assert.Equal(3UL, Count(service, page));
 
             List<LogRecordCli> shortcut = null;

@@ -1,23 +1,59 @@
 namespace PriteTra.Cli {
     using System;
     using System.Collections.Generic;
+    using System.Net.Http;
+    using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
+    using System.Text;
+    using System.Text.Json;
+    using System.Threading;
+    using CrtImplementationDetails;
     using Microsoft.Data.Sqlite;
 
 
     /// <summary>
-    /// Keeps log records in a SQLite file and answers queries and counts over them. Every callback
-    /// runs on the caller's thread before the method returns.
+    /// Keeps log records in a SQLite file, answers queries and counts over them, and uploads the
+    /// pending ones to a log server in batches. Every callback runs on the caller's thread before
+    /// the method returns; sync events come from the thread that runs the cycle.
     /// </summary>
     [ComVisible(true)]
-    public class PriteTraServiceCli : IPriteTraMessageSinkCli, IPriteTraMessageSourceCli {
+    public class PriteTraServiceCli : IPriteTraMessageSinkCli, IPriteTraMessageSourceCli,
+        IGalretiaLogNetworkingConfigurableCli, IGalretiaLogSyncConfigurableCli {
         private const string Schema = "CREATE TABLE IF NOT EXISTS log_records (id INTEGER PRIMARY KEY AUTOINCREMENT, "
             + "timestamp TEXT NOT NULL, level TEXT NOT NULL, module TEXT, process_name TEXT, session_id TEXT, "
             + "message TEXT NOT NULL, synced INTEGER NOT NULL DEFAULT 0)";
 
         private const string Columns = "timestamp, level, module, process_name, session_id, message";
 
+        private static readonly HttpClient Http = new HttpClient();
+
+        private static readonly JsonSerializerOptions Json = new JsonSerializerOptions {
+            IncludeFields = true, PropertyNamingPolicy = JsonNamingPolicy.CamelCase,
+        };
+
         private readonly string connectionString;
+
+        private readonly object cycleLock = new object();
+
+        private readonly object timerLock = new object();
+
+        private IGalretiaUtilsLoggerDelegateCli logger;
+
+        private string baseUrl;
+
+        private bool networkAccessEnabled = true;
+
+        private SyncConfigCli config;
+
+        private bool syncEnabled;
+
+        private Timer timer;
+
+        private SyncEventCallbackCli observer;
+
+        private ulong failedSyncCount;
+
+        private string lastSyncTime = "";
 
         public PriteTraServiceCli(string databasePath) {
             connectionString = new SqliteConnectionStringBuilder { DataSource = databasePath }.ToString();
@@ -26,6 +62,7 @@ namespace PriteTra.Cli {
                 command.CommandText = Schema;
                 command.ExecuteNonQuery();
             }
+            ModuleUninitializer._ModuleUninitializer.AddHandler((sender, arguments) => StopTimer());
         }
 
         public void LogMessage(LogRecordCli @record, LogMessageCallbackCli callback) {
@@ -107,6 +144,174 @@ namespace PriteTra.Cli {
                 return;
             }
             callback(count, true, null);
+        }
+
+        public void ConfigureNetworking(IGalretiaUtilsLoggerDelegateCli loggerDelegate, string baseUrl) {
+            logger = loggerDelegate;
+            this.baseUrl = baseUrl;
+        }
+
+        public void ClearNetworkingConfiguration() {
+            logger = null;
+            baseUrl = null;
+        }
+
+        public void setNetworkAccessEnabled(bool enabled) {
+            networkAccessEnabled = enabled;
+        }
+
+        public bool isNetworkAccessEnabled() {
+            return networkAccessEnabled;
+        }
+
+        public void ConfigureSyncManager(SyncConfigCli config) {
+            lock (timerLock) {
+                this.config = config;
+                if (syncEnabled) {
+                    StartTimer();
+                }
+            }
+        }
+
+        public bool IsSyncEnabled() {
+            return syncEnabled;
+        }
+
+        public void SetSyncEnabled(bool enabled) {
+            lock (timerLock) {
+                syncEnabled = enabled;
+                StartTimer();
+            }
+        }
+
+        public void TriggerImmediateSync() {
+            if (syncEnabled) {
+                RunCycle();
+            }
+        }
+
+        public void SetSyncObserver(IGalretiaLogSyncObserverCli observer) {
+            this.observer = observer.OnSyncEvent;
+        }
+
+        public void SetSyncObserver(SyncEventCallbackCli callback) {
+            observer = callback;
+        }
+
+        public void RemoveSyncObserver() {
+            observer = null;
+        }
+
+        public SyncStatsCli GetSyncStats() {
+            ulong synced, pending;
+            using (SqliteConnection connection = Open())
+            using (SqliteCommand command = connection.CreateCommand()) {
+                command.CommandText = "SELECT IFNULL(SUM(synced), 0), COUNT(*) FROM log_records";
+                using (SqliteDataReader reader = command.ExecuteReader()) {
+                    reader.Read();
+                    synced = (ulong)reader.GetInt64(0);
+                    pending = (ulong)reader.GetInt64(1) - synced;
+                }
+            }
+            return new SyncStatsCli {
+                SyncedMessageCount = synced, PendingMessageCount = pending,
+                FailedSyncCount = failedSyncCount, LastSyncTime = lastSyncTime,
+            };
+        }
+
+        // Replaces the timer by one for the current interval while sync is on.
+        private void StartTimer() {
+            StopTimer();
+            if (syncEnabled && config.SyncIntervalSeconds > 0) {
+                TimeSpan period = TimeSpan.FromSeconds(config.SyncIntervalSeconds);
+                timer = new Timer(state => RunCycle(), null, period, period);
+            }
+        }
+
+        private void StopTimer() {
+            lock (timerLock) {
+                timer?.Dispose();
+                timer = null;
+            }
+        }
+
+        // Uploads the pending records batch by batch until none is left or an upload fails.
+        private void RunCycle() {
+            lock (cycleLock) {
+                Raise(SyncEventTypeCli.CycleStarted, 0, null);
+                string url = baseUrl;
+                string error = !networkAccessEnabled ? "Network access is disabled."
+                    : string.IsNullOrEmpty(url) ? "No base URL is configured." : null;
+                ulong total = 0;
+                try {
+                    while (error == null) {
+                        List<long> ids = new List<long>();
+                        List<LogRecordCli> batch;
+                        using (SqliteConnection connection = Open())
+                        using (SqliteCommand command = connection.CreateCommand()) {
+                            command.CommandText = "SELECT " + Columns + ", id FROM log_records WHERE synced = 0 ORDER BY id LIMIT $limit";
+                            command.Parameters.AddWithValue("$limit", config.BatchSize == 0 ? -1 : (long)config.BatchSize);
+                            batch = Read(command, ids);
+                        }
+                        if (batch.Count == 0) {
+                            break;
+                        }
+                        ulong count = (ulong)batch.Count;
+                        Raise(SyncEventTypeCli.BatchStarted, count, null);
+                        error = Upload(url, batch);
+                        if (error != null) {
+                            Raise(SyncEventTypeCli.BatchError, count, error);
+                            break;
+                        }
+                        using (SqliteConnection connection = Open())
+                        using (SqliteCommand command = connection.CreateCommand()) {
+                            command.CommandText = "UPDATE log_records SET synced = 1 WHERE id BETWEEN $first AND $last AND synced = 0";
+                            command.Parameters.AddWithValue("$first", ids[0]);
+                            command.Parameters.AddWithValue("$last", ids[ids.Count - 1]);
+                            command.ExecuteNonQuery();
+                        }
+                        total += count;
+                        Raise(SyncEventTypeCli.BatchCompleted, count, null);
+                    }
+                } catch (Exception e) {
+                    error = e.Message;
+                }
+                if (error != null) {
+                    failedSyncCount++;
+                    Raise(SyncEventTypeCli.CycleError, total, error);
+                } else {
+                    lastSyncTime = DateTime.UtcNow.ToString("o");
+                    Raise(SyncEventTypeCli.CycleCompleted, total, null);
+                }
+            }
+        }
+
+        // Posts one batch; returns null when the server took it, else the error.
+        private string Upload(string url, List<LogRecordCli> batch) {
+            try {
+                string body = JsonSerializer.Serialize(new { clientRole = config.ClientRole.ToString(), messages = batch }, Json);
+                using (StringContent content = new StringContent(body, Encoding.UTF8, "application/json"))
+                using (HttpResponseMessage response = Http.PostAsync(url.TrimEnd('/') + "/logs", content).GetAwaiter().GetResult()) {
+                    response.EnsureSuccessStatusCode();
+                }
+            } catch (Exception e) {
+                LogError("Uploading " + batch.Count + " records failed: " + e.Message);
+                return e.Message;
+            }
+            LogInfo("Uploaded " + batch.Count + " records.");
+            return null;
+        }
+
+        private void Raise(SyncEventTypeCli eventType, ulong messageCount, string errorMessage) {
+            observer?.Invoke(new SyncEventInfoCli { EventType = eventType, MessageCount = messageCount, ErrorMessage = errorMessage });
+        }
+
+        private void LogInfo(string message, [CallerFilePath] string file = "", [CallerMemberName] string function = "", [CallerLineNumber] int line = 0) {
+            logger?.LogInfo(file, function, message, (uint)line);
+        }
+
+        private void LogError(string message, [CallerFilePath] string file = "", [CallerMemberName] string function = "", [CallerLineNumber] int line = 0) {
+            logger?.LogError(file, function, message, (uint)line);
         }
 
         private SqliteConnection Open() {
