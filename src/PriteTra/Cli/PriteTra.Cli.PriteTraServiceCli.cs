@@ -112,14 +112,7 @@ namespace PriteTra.Cli {
         public void QueryMessages(LogMessageQueryFilterCli filter, QueryMessagesCallbackCli callback) {
             List<LogRecordCli> records;
             try {
-                using (SqliteConnection connection = Open())
-                using (SqliteCommand command = connection.CreateCommand()) {
-                    command.CommandText = "SELECT " + Columns + ", id FROM log_records" + Where(command, filter)
-                        + " ORDER BY id LIMIT $limit OFFSET $offset";
-                    command.Parameters.AddWithValue("$limit", filter.Limit == 0 ? -1 : (long)filter.Limit);
-                    command.Parameters.AddWithValue("$offset", (long)filter.Offset);
-                    records = Read(command, null);
-                }
+                records = Select(command => Where(command, filter), filter.Limit, filter.Offset, null);
             } catch (Exception e) {
                 callback(new List<LogRecordCli>(), false, e.Message);
                 return;
@@ -246,13 +239,7 @@ namespace PriteTra.Cli {
                 try {
                     while (error == null) {
                         List<long> ids = new List<long>();
-                        List<LogRecordCli> batch;
-                        using (SqliteConnection connection = Open())
-                        using (SqliteCommand command = connection.CreateCommand()) {
-                            command.CommandText = "SELECT " + Columns + ", id FROM log_records WHERE synced = 0 ORDER BY id LIMIT $limit";
-                            command.Parameters.AddWithValue("$limit", config.BatchSize == 0 ? -1 : (long)config.BatchSize);
-                            batch = Read(command, ids);
-                        }
+                        List<LogRecordCli> batch = Select(command => " WHERE synced = 0", config.BatchSize, 0, ids);
                         if (batch.Count == 0) {
                             break;
                         }
@@ -336,20 +323,27 @@ namespace PriteTra.Cli {
             return conditions.Count == 0 ? "" : " WHERE " + string.Join(" AND ", conditions);
         }
 
-        // Reads rows selected as Columns followed by id; the ids go to the given list when there is one.
-        private static List<LogRecordCli> Read(SqliteCommand command, List<long> ids) {
+        // Reads the records that the condition picks in insertion order, skipping offset and taking
+        // at most limit (0: all); their ids go to the given list when there is one.
+        private List<LogRecordCli> Select(Func<SqliteCommand, string> condition, ulong limit, ulong offset, List<long> ids) {
             List<LogRecordCli> records = new List<LogRecordCli>();
-            using (SqliteDataReader reader = command.ExecuteReader()) {
-                while (reader.Read()) {
-                    string[] values = new string[6];
-                    for (int i = 0; i < values.Length; i++) {
-                        values[i] = reader.IsDBNull(i) ? null : reader.GetString(i);
+            using (SqliteConnection connection = Open())
+            using (SqliteCommand command = connection.CreateCommand()) {
+                command.CommandText = "SELECT " + Columns + ", id FROM log_records" + condition(command) + " ORDER BY id LIMIT $limit OFFSET $offset";
+                command.Parameters.AddWithValue("$limit", limit == 0 ? -1 : (long)limit);
+                command.Parameters.AddWithValue("$offset", (long)offset);
+                using (SqliteDataReader reader = command.ExecuteReader()) {
+                    while (reader.Read()) {
+                        string[] values = new string[6];
+                        for (int i = 0; i < values.Length; i++) {
+                            values[i] = reader.IsDBNull(i) ? null : reader.GetString(i);
+                        }
+                        ids?.Add(reader.GetInt64(6));
+                        records.Add(new LogRecordCli {
+                            Timestamp = values[0], Level = values[1], Module = values[2],
+                            ProcessName = values[3], SessionId = values[4], Message = values[5],
+                        });
                     }
-                    ids?.Add(reader.GetInt64(6));
-                    records.Add(new LogRecordCli {
-                        Timestamp = values[0], Level = values[1], Module = values[2],
-                        ProcessName = values[3], SessionId = values[4], Message = values[5],
-                    });
                 }
             }
             return records;
