@@ -17,7 +17,7 @@ namespace vc.cppcli.attributes.m {
     [ComVisible(false)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string name)
         {
         }
     }

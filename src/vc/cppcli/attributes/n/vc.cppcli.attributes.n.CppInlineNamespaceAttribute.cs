@@ -17,7 +17,7 @@ namespace vc.cppcli.attributes.n {
     [ComVisible(false)]
     internal class CppInlineNamespaceAttribute : Attribute
     {
-        public CppInlineNamespaceAttribute(string A_0)
+        public CppInlineNamespaceAttribute(string name)
         {
         }
     }
