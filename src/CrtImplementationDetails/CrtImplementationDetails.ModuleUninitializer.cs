@@ -89,11 +89,7 @@ namespace CrtImplementationDetails {
                 }
                 finally
                 {
-                    IDisposable disposable;
-                    if ((disposable = (enumerator as IDisposable)) != null)
-                    {
-                        disposable.Dispose();
-                    }
+                    (enumerator as IDisposable)?.Dispose();
                 }
             }
             finally
