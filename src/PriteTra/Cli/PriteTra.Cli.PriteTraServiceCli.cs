@@ -73,17 +73,17 @@ namespace PriteTra.Cli {
             string error = null;
             try {
                 using (SqliteConnection connection = Open())
-                using (SqliteTransaction transaction = connection.BeginTransaction()) {
+                using (SqliteTransaction transaction = connection.BeginTransaction())
+                using (SqliteCommand command = connection.CreateCommand()) {
+                    command.Transaction = transaction;
+                    command.CommandText = "INSERT INTO log_records (" + Columns + ") VALUES ($p0, $p1, $p2, $p3, $p4, $p5)";
                     foreach (LogRecordCli @record in records) {
-                        using (SqliteCommand command = connection.CreateCommand()) {
-                            command.Transaction = transaction;
-                            command.CommandText = "INSERT INTO log_records (" + Columns + ") VALUES ($p0, $p1, $p2, $p3, $p4, $p5)";
-                            string[] values = { @record.Timestamp, @record.Level, @record.Module, @record.ProcessName, @record.SessionId, @record.Message };
-                            for (int i = 0; i < values.Length; i++) {
-                                command.Parameters.AddWithValue("$p" + i, (object)values[i] ?? DBNull.Value);
-                            }
-                            command.ExecuteNonQuery();
+                        string[] values = { @record.Timestamp, @record.Level, @record.Module, @record.ProcessName, @record.SessionId, @record.Message };
+                        command.Parameters.Clear();
+                        for (int i = 0; i < values.Length; i++) {
+                            command.Parameters.AddWithValue("$p" + i, (object)values[i] ?? DBNull.Value);
                         }
+                        command.ExecuteNonQuery();
                     }
                     transaction.Commit();
                 }
